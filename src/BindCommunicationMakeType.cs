@@ -1,0 +1,9 @@
+namespace StepGo
+{
+    public enum BindCommunicationMakeType
+    {
+        Read,
+        Write,
+        Monitor
+    }
+}

@@ -1,0 +1,4 @@
+namespace StepGo
+{
+    public enum CommandProcedureOption { Read, Write };
+}

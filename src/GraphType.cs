@@ -1,0 +1,4 @@
+namespace StepGo
+{
+    public enum GraphType { ConnectedStraight, Threshold, LogHiBand, LogLoBand };
+}

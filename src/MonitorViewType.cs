@@ -1,0 +1,12 @@
+namespace StepGo
+{
+    public enum MonitorViewType
+    {
+        Real,
+        Logarithmic,
+        RealFloat,
+        LogarithmicFloat,
+        Bit,
+        BitPatern
+    }
+}

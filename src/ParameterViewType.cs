@@ -1,0 +1,4 @@
+namespace StepGo
+{
+    public enum ParameterViewType { TextEdit, Selecter }
+}

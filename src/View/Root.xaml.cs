@@ -1,0 +1,59 @@
+/*
+ * Root view for an axis node. Its profile edit button is shown only at view level 0 and opens the
+ * profile editor modally for the node in the DataContext.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using StepGo.GraphNode;
+
+namespace StepGo.View
+{
+    /// <summary>
+    /// Root.xaml の相互作用ロジック
+    /// </summary>
+    public partial class Root : UserControl
+    {
+        public Root()
+        {
+            InitializeComponent();
+            GotFocus += new RoutedEventHandler(Root_GotFocus);
+            Loaded += new RoutedEventHandler(Root_Loaded);
+        }
+
+        void Root_Loaded(object sender, RoutedEventArgs e)
+        {
+            ModeEnable();
+        }
+
+        void Root_GotFocus(object sender, RoutedEventArgs e)
+        {
+            ModeEnable();
+        }
+
+        //プロファイル編集
+        private void ModeEnable()
+        {
+            // Rechecked on load and whenever focus enters the view, so a changed view level shows
+            // on the next focus. Hidden keeps the button's layout space.
+            if(Properties.Settings.Default.ViewLevel == 0)
+            {
+                btnProfileEdit.Visibility = System.Windows.Visibility.Visible;
+            }
+            else
+            {
+                btnProfileEdit.Visibility = System.Windows.Visibility.Hidden;
+            }
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            var ep = new EditProfaile();
+            // If the DataContext is not an AxisNode, the editor gets null.
+            ep.AxisNode = this.DataContext as AxisNode;
+            ep.ShowDialog();
+        }
+
+
+
+    }
+}

@@ -1,0 +1,4 @@
+namespace StepGo
+{
+    public enum ViewLevel { Developer, SE, User }
+}

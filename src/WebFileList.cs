@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Net;
+
+namespace StepGo
+{
+    /// <summary>
+    /// 指定したURLにあるWindowsServerのファイルリスト(WebDav)からファイルリストを作成します。
+    /// PathList にはパスが格納されています。
+    /// </summary>
+    public class WebFileList
+    {
+        private StringBuilder basePath;
+        private System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+
+        #region OpenBasePath
+
+        public WebFileList(string path1)
+        {
+            basePath = new StringBuilder(path1);
+            PathList = new List<StringBuilder>();
+            Refresh("");
+        }
+
+        public List<StringBuilder> PathList
+        {
+            get;
+            private set;
+        }
+
+        #endregion OpenBasePath
+
+        private void Refresh(string path2)
+        {
+            WebClient wc = new WebClient();
+            HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
+            doc.LoadHtml(wc.DownloadString(basePath + path2));
+            HtmlAgilityPack.HtmlNodeCollection aTags = doc.DocumentNode.SelectNodes("//a");
+            PathList.Clear();
+            foreach (HtmlAgilityPack.HtmlNode n in aTags)
+            {
+                if (n.InnerText.Trim() == "Parent Directory") continue;
+                foreach (HtmlAgilityPack.HtmlAttribute a in n.Attributes)
+                {
+                    if (a.Name == "href") { PathList.Add(new StringBuilder(a.Value)); }
+                }
+            }
+        }
+    }
+}
