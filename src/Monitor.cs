@@ -89,7 +89,7 @@ namespace StepGo
                 }
                 {
                     double val = monitor.Value * ma.UnitCalc;
-                    if (ma.ViewType == MonitorViewType.Logarithmic || ma.ViewType == MonitorViewType.Basic)
+                    if (ma.ViewType == MonitorViewType.Logarithmic || ma.ViewType == MonitorViewType.Real)
                     {
                         return string.Format(ma.TextFormat, (int)val);
                     }

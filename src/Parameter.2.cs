@@ -83,9 +83,9 @@ namespace StepGo
         {
             get
             {
-                // Input parameters get a text box and Selecter parameters get the text block
+                // TextEdit parameters get a text box and Selecter parameters get the text block
                 // below; any other view type collapses both.
-                if (this.ParameterAttribute.ViewType == ParameterViewType.Input)
+                if (this.ParameterAttribute.ViewType == ParameterViewType.TextEdit)
                 {
                     return System.Windows.Visibility.Visible;
                 }
@@ -193,13 +193,13 @@ namespace StepGo
             get
             {
                 string v;
-                // Input parameters have no selection text, and group-bonded selectors also return
+                // TextEdit parameters have no selection text, and group-bonded selectors also return
                 // an empty string.
-                if (this.ParameterAttribute.ViewType == ParameterViewType.Input)
+                if (this.ParameterAttribute.ViewType == ParameterViewType.TextEdit)
                 {
                     return "";
                 }
-                if(this.ParameterAttribute.Bond == ParameterSelectBond.Individual)
+                if(this.ParameterAttribute.Bond == ParameterSelectBond.SingleSelect)
                 {
                     int no;
                     // Converts the raw value with the first select list's MakeAreaValue and uses
@@ -251,12 +251,12 @@ namespace StepGo
             {
                 ParameterAttribute pa = this.ParameterAttribute;
 
-                // Input parameters show the default number. Selectors show the localized name of
+                // TextEdit parameters show the default number. Selectors show the localized name of
                 // the node that the default maps to in the first select list, or an empty string
                 // when that node index is missing. Other view types give an empty string.
                 switch (pa.ViewType)
                 {
-                    case ParameterViewType.Input:
+                    case ParameterViewType.TextEdit:
                         return pa.Default.ToString();
                     case ParameterViewType.Selecter:
                         int n = pa.SelectList[0].MakeAreaValue(pa.Default);

@@ -13,7 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using StepGo.GraphNode;
+using static StepGo.GraphNode;
 using StepGo.View.GraphLayer;
 
 namespace StepGo.View

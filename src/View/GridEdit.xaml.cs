@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using StepGo.GraphNode;
 
 namespace StepGo.View
 {
@@ -37,7 +36,7 @@ namespace StepGo.View
         {
             // Acts on the grid's selected row, not the clicked cell. With no Parameter selected,
             // nothing opens.
-            var p = dataGrid.SelectedItem as GraphNode.Parameter;
+            var p = dataGrid.SelectedItem as Parameter;
             if (p == null)
             {
                 return;

@@ -4,7 +4,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using StepGo.GraphNode;
 
 namespace StepGo.View
 {

@@ -196,7 +196,7 @@ namespace StepGo.View.GraphLayer
         {
             get
             {
-                FormattedText formattedText = new FormattedText(Resources.Value, CultureInfo.CurrentCulture, txtValue.FlowDirection, new Typeface(txtValue.FontFamily.Source), txtValue.FontSize, txtValue.Foreground);
+                FormattedText formattedText = new FormattedText(Properties.Resources.Value, CultureInfo.CurrentCulture, txtValue.FlowDirection, new Typeface(txtValue.FontFamily.Source), txtValue.FontSize, txtValue.Foreground);
                 return new Size(formattedText.Width, formattedText.Height);
             }
         }

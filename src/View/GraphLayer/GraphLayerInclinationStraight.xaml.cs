@@ -159,10 +159,10 @@ namespace StepGo.View.GraphLayer
         public System.Collections.ObjectModel.ObservableCollection<Parameter> GetParameterList()
         {
             System.Collections.ObjectModel.ObservableCollection<Parameter> pl = new System.Collections.ObjectModel.ObservableCollection<Parameter>(){
-                AxisNode.GetData(GraphLayerData.Parameter[2]),
-                AxisNode.GetData(GraphLayerData.Parameter[3]),
-                AxisNode.GetData(GraphLayerData.Parameter[4]),
-                AxisNode.GetData(GraphLayerData.Parameter[5]),
+                (Parameter)AxisNode.GetData(GraphLayerData.Parameter[2]),
+                (Parameter)AxisNode.GetData(GraphLayerData.Parameter[3]),
+                (Parameter)AxisNode.GetData(GraphLayerData.Parameter[4]),
+                (Parameter)AxisNode.GetData(GraphLayerData.Parameter[5]),
             };
             return pl;
         }

@@ -165,9 +165,9 @@ namespace StepGo.View.GraphLayer
 		public ObservableCollection<Parameter> GetParameterList()
 		{
 			return new ObservableCollection<Parameter>(){
-				this.AxisNode.GetData( this.GraphLayerData.Parameter[2] ),
-				this.AxisNode.GetData( this.GraphLayerData.Parameter[3] ),
-				this.AxisNode.GetData( this.GraphLayerData.Parameter[4] ),
+				(Parameter)this.AxisNode.GetData( this.GraphLayerData.Parameter[2] ),
+				(Parameter)this.AxisNode.GetData( this.GraphLayerData.Parameter[3] ),
+				(Parameter)this.AxisNode.GetData( this.GraphLayerData.Parameter[4] ),
 			}; ;
 		}
         #endregion

@@ -3,34 +3,55 @@
  * layer data and the baseplate's shared attributes, redraw it, switch it active or inactive and
  * show its parameter grid.
  */
-using System.Windows.Controls;
+using System.Collections.ObjectModel;
+using System.Windows.Input;
 using System.Windows.Media;
-using StepGo.GraphNode;
 
 namespace StepGo.View.GraphLayer
 {
     public interface IGraphLayer
     {
-        Brush DrawBrush { get; }
-
-        void Setup(AxisNode axisNode, GraphLayerData data, LayerAttribute[] layerAttribute);
-
-        void Update();
-
-        void UpdateMonitor(StepGo.GraphNode.DateValue[] pts);
-
-        void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs mouseButtonEventArgs);
-
-        void OnMouseMove(System.Windows.Input.MouseEventArgs mouseEvenArgs);
-
-        void OnMouseLeftButtonUp(System.Windows.Input.MouseButtonEventArgs mouseButtonEventArgs);
-
-        GraphLayerData GraphLayerData { get; }
+        void Setup(AxisNode an, GraphLayerData d, GraphLayerAttributes ga);
 
         void Active();
-
         void Deactive();
+        
+        void MouseMove(MouseEventArgs e);
+        void MouseDown(MouseButtonEventArgs e);
+        void MouseUp(MouseButtonEventArgs e);
+        void MouseLeave(MouseEventArgs e);
 
-        DataGridBase GetParameterList();
+        #region properties
+
+        AxisNode AxisNode
+        {
+            get;
+        }
+
+        GraphLayerData GraphLayerData
+        {
+            get;
+        }
+
+        GraphLayerAttributes GraphLayerAttributes
+        {
+            get;
+        }
+
+        int MaxValue
+        {
+            get;
+        }
+
+        Brush DrawBrush
+        {
+            get;
+        }
+
+        #endregion
+
+        ObservableCollection<Parameter> GetParameterList();
+
+        void Update();
     }
 }
