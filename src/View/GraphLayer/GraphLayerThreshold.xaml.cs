@@ -236,9 +236,6 @@ namespace StepGo.View.GraphLayer
         public double AsesX3
         {
             get {
-                this.linValueHorizontal0.Visibility = Visibility.Collapsed;
-                this.linValueHorizontal1.Visibility = Visibility.Collapsed;
-
                 switch (currentOp)
                 {
                     case MouseOp.Index0Op:
