@@ -1,6 +1,6 @@
 /*
  * Builds a layered graph editor for one axis. When the DataContext becomes a GraphEditerA, each of
- * its layers above the current view level gets a graph layer control stacked on the shared
+ * its layers at or above the current view level gets a graph layer control stacked on the shared
  * baseplate and a toggle button in the top strip. Clicking a toggle makes that layer the active
  * one, raises it above the others and fills the side grid with its parameters. The Controls list,
  * keyed by layer name, is the state that the click, Update and resize handlers all walk. After
@@ -133,9 +133,9 @@ namespace StepGo.View
 
             foreach (var s in GraphEditer.Layer)
             {
-                // Only layers whose ViewLevel is above the current setting are built. With a
-                // setting of 1, a layer of level 1 is skipped and one of level 2 is shown.
-                if (s.ViewLevel <= Properties.Settings.Default.ViewLevel)
+                // Only layers whose ViewLevel is at or above the current setting are built, as in
+                // AxisNode.IsCreateViewLevel. With a setting of 1, layers of level 1 and 2 are shown.
+                if (s.ViewLevel < Properties.Settings.Default.ViewLevel)
                     continue;
 
                 UserControl control = null;
