@@ -178,14 +178,12 @@ namespace StepGo
             int a = 0;
             foreach (var aa in Command)
             {
-                int j = 1;
                 foreach (byte b in aa)
                 {
                     if (Bind)
-                        a = a + b * j;
+                        a = a * 257 + b;
                     else
-                        a = a - b * j;
-                    j++;
+                        a = a * 257 - b;
                 }
             }
 
