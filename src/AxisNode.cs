@@ -518,8 +518,9 @@ namespace StepGo
             /// </summary>
             public int Compare(string x, string y)
             {
-                string stx = Path.GetFileNameWithoutExtension(x);
-                string sty = Path.GetFileNameWithoutExtension(y);
+                // The version is read from the name before its first dot ("v101.en-US.csv" gives "v101").
+                string stx = Path.GetFileName(x).Split('.')[0];
+                string sty = Path.GetFileName(y).Split('.')[0];
                 int u = this.GetVersion(stx);
                 int c = this.GetVersion(sty);
                 return c - u;
