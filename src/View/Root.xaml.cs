@@ -15,7 +15,7 @@ namespace StepGo.View
         public Root()
         {
             InitializeComponent();
-            GotFocus += new RoutedEventHandler(Root_GotFocus);
+            IsVisibleChanged += new DependencyPropertyChangedEventHandler(Root_IsVisibleChanged);
             Loaded += new RoutedEventHandler(Root_Loaded);
         }
 
@@ -24,7 +24,7 @@ namespace StepGo.View
             ModeEnable();
         }
 
-        void Root_GotFocus(object sender, RoutedEventArgs e)
+        void Root_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             ModeEnable();
         }
@@ -32,8 +32,8 @@ namespace StepGo.View
         //プロファイル編集
         private void ModeEnable()
         {
-            // Rechecked on load and whenever focus enters the view, so a changed view level shows
-            // on the next focus. Hidden keeps the button's layout space.
+            // Rechecked on load and whenever the view is shown or hidden, so a changed view level
+            // shows the next time the view is shown. Hidden keeps the button's layout space.
             if(Properties.Settings.Default.ViewLevel == 0)
             {
                 btnProfileEdit.Visibility = System.Windows.Visibility.Visible;
