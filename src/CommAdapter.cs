@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO.Ports;
 using System.Threading;
 using StepGo.Properties;
@@ -98,7 +99,7 @@ namespace StepGo
 		SerialPort serialPort;
 		Thread serialThread;
 
-		public Stack<SerialProcWork> Wocks{get;set;}
+		public ConcurrentQueue<SerialProcWork> Wocks{get;set;}
 		bool SerialProcExit = true;
 
 		int noNotification = 0;
@@ -111,7 +112,7 @@ namespace StepGo
 		/// </summary>
 		public CommAdapter ()
 		{
-			Wocks = new Stack<SerialProcWork>();
+			Wocks = new ConcurrentQueue<SerialProcWork>();
 			serialThread = new Thread(SerialProc);
 			Application.Current.Exit += Current_Exit;
 			serialThread.Start ();
@@ -125,11 +126,12 @@ namespace StepGo
 		}
 
 		void SerialProc(){
+			SerialProcWork work;
 			while(SerialProcExit){
-				if (Wocks.Count == 0) {
+				if (!Wocks.TryDequeue (out work)) {
 					Thread.Sleep (50);
 				} else {
-					Wocks.Pop ().Start (this);
+					work.Start (this);
 					Thread.Sleep (10);
 				}
 			}
@@ -235,7 +237,9 @@ namespace StepGo
 					tm |= (uint)sd [3] << 8;
 					tm |= (uint)sd [4] << 16;
 					tm |= (uint)sd [5] << 24;
-					Comming.Invoke (new CommAdapter.AdapterCommEventArgs (string.Format (Resources.Wait, tm)));
+					if (Comming != null) {
+						Comming.Invoke (new CommAdapter.AdapterCommEventArgs (string.Format (Resources.Wait, tm)));
+					}
 					Thread.Sleep ((int)tm);
 				}
 				return new byte[] {0x04,0xff,0x00,0x03};
@@ -286,6 +290,7 @@ namespace StepGo
 				if (IsCommErrorNotification && Comming != null) {
 					Comming.Invoke (new AdapterCommEventArgs (new Exception (Resources.CommAbnormalPacketChecksum)));
 				}
+				return null;
 			}
 			return ret;
 		}

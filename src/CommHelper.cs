@@ -20,15 +20,21 @@ namespace StepGo
             StepLines result = new StepLines();
             ctrl.BeginCommErrorNoNotification();
             ctrl.BeginStreamComm();
-            for (byte addr = 0; addr < MAX_SCAN_ADDRESS; addr++)
+            try
             {
-                System.Threading.Thread.Sleep(200);
-                MyTreeNode node = MakeNode(ctrl, addr);
-                ctrl.ReportProgress(100 * addr / MAX_SCAN_ADDRESS);
-                if (node != null) result.Add(node);
+                for (byte addr = 0; addr < MAX_SCAN_ADDRESS; addr++)
+                {
+                    System.Threading.Thread.Sleep(200);
+                    MyTreeNode node = MakeNode(ctrl, addr);
+                    ctrl.ReportProgress(100 * addr / MAX_SCAN_ADDRESS);
+                    if (node != null) result.Add(node);
+                }
             }
-            ctrl.EndStreamComm();
-            ctrl.EndCommErrorNoNotification();
+            finally
+            {
+                ctrl.EndStreamComm();
+                ctrl.EndCommErrorNoNotification();
+            }
             ctrl.Result = result;
         }
 
@@ -89,7 +95,7 @@ namespace StepGo
                     }
                 }
             }
-            catch { }
+            catch { p.Mark = DriverData.MarkType.Error; }
         }
 
         public static void DiffParameter(SerialProcCtrler ctrl, AxisNode an)
@@ -143,7 +149,7 @@ namespace StepGo
                     }
                 }
             }
-            catch { }
+            catch { p.Mark = DriverData.MarkType.Error; }
         }
 
         /// <summary>
@@ -233,7 +239,8 @@ namespace StepGo
         {
             foreach (byte[] buff in CommandProcedure.MakeCommands(CommandProcedure.Pretreatment(an.Address, cmds)))
             {
-                if ((c.Send(buff, true, true)[2] & 0x02) != 0) throw new Exception(StepGo.Properties.Resources.NoExecComm);
+                byte[] ret = c.Send(buff, true, true);
+                if (ret == null || (ret[2] & 0x02) != 0) throw new Exception(StepGo.Properties.Resources.NoExecComm);
                 System.Threading.Thread.Sleep(10);
             }
         }

@@ -66,7 +66,7 @@ namespace StepGo
             var data = an.GetData(key).Value.ToString();
             txt = txt.Replace("<pval>", data);
 
-            return new CommandProcedure(ID, txt, this, CommandProcedureOption.Read);
+            return new CommandProcedure(ID, txt, this, CommandProcedureOption.Write);
         }
     }
 
@@ -125,6 +125,7 @@ namespace StepGo
             catch (Exception ex)
             {
                 System.Windows.MessageBox.Show(ex.Message, "x", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                throw;
             }
             return lst;
         }

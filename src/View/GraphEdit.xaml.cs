@@ -85,7 +85,7 @@ namespace StepGo.View
                 // second read is pushed.
                 if (AxisNode.LastUpdateMonitors != dt)
                 {
-                    CommAdapter.Current.Wocks.Push(new SerialProcWork((c) =>
+                    CommAdapter.Current.Wocks.Enqueue(new SerialProcWork((c) =>
                     {
                         CommHelper.ReadMoniter(c, AxisNode, dt);
                     }));

@@ -97,7 +97,7 @@ namespace StepGo.View
                     {
                         isMonitoring = true;
 
-                        CommAdapter.Current.Wocks.Push(new SerialProcWork((c) =>
+                        CommAdapter.Current.Wocks.Enqueue(new SerialProcWork((c) =>
                         {
                             CommHelper.ReadMoniter(c, AxisNode, dt);
                         }, (a) =>
