@@ -80,7 +80,7 @@ namespace StepGo
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Address ^ (this.OriginalProductID == null ? 0 : this.OriginalProductID.GetHashCode());
         }
 
         /// <summary>
@@ -580,14 +580,19 @@ namespace StepGo
 
             // The file is read as UTF-8, and every line, including any header line, becomes one
             // ValueAttributeLocalization entry.
-            while (sr.Peek() > -1)
+            try
             {
-                string str = sr.ReadLine();
-                
-                lst.Add(new ValueAttributeLocalization(str));
+                while (sr.Peek() > -1)
+                {
+                    string str = sr.ReadLine();
+                    
+                    lst.Add(new ValueAttributeLocalization(str));
+                }
             }
-            
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
             return lst;
         }
 

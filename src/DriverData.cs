@@ -65,7 +65,7 @@ namespace StepGo
         {
             get
             {
-                if (this.Attribute == null) return Attribute.LocalizationName;
+                if (this.Attribute == null) return "";
                 switch (Attribute.ViewLevel)
                 {
                     case ViewLevel.User: return Attribute.LocalizationName;
@@ -78,7 +78,7 @@ namespace StepGo
 
         public UInt32 ID
         {
-            get { return Attribute.ID; }
+            get { return Attribute == null ? 0 : Attribute.ID; }
             /* XMLシリアライズのために必要､基本的に使用しない */
             set { }
         }
@@ -154,7 +154,7 @@ namespace StepGo
                         case 2: newValue = unchecked((short)newValue); break;
                     }
                 }
-                if (ChangedValue != null && this.value != oldValue) ChangedValue(new ChangedEventArgs(this, this.value, oldValue));
+                if (ChangedValue != null && this.value != newValue) ChangedValue(new ChangedEventArgs(this, this.value, newValue));
                 this.value = newValue;
                 NotifyPropertyChanged("Value");
                 NotifyPropertyChanged("Value16");

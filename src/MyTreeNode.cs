@@ -19,7 +19,7 @@ namespace StepGo{
 		public MyTreeNode() {
 		}
 		public override bool Equals (object obj){
-			return obj.GetHashCode () == GetHashCode ();
+			return base.Equals (obj);
 		}
 		public override int GetHashCode (){
 			return base.GetHashCode ();

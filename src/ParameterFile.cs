@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
 
@@ -48,6 +49,7 @@ namespace StepGo
             {
                 MessageBox.Show(Properties.Resources.FileIsNathing, Properties.Resources.Info,
                     MessageBoxButton.OK, MessageBoxImage.Information);
+                FilePath = "";
                 return null;
             }
 
@@ -65,6 +67,7 @@ namespace StepGo
                     if (MessageBox.Show(Properties.Resources.DifferentConfigurationFiles, Properties.Resources.Warning,
                         MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                     {
+                        FilePath = "";
                         return null;
                     }
                 }
@@ -75,7 +78,7 @@ namespace StepGo
                 AxisNode an = sl[i] as AxisNode;
                 if (an != null)
                 {
-                    for (int j = 0; j < file.Nodes[i].Parameters.Count; j++)
+                    for (int j = 0; j < file.Nodes[i].Parameters.Count && j < an.Parameters.Count; j++)
                     {
                         an.Parameters[j].Value = file.Nodes[i].Parameters[j].Value;
                     }
@@ -138,29 +141,35 @@ namespace StepGo
                 string ext = dialog.FileName.Substring(dialog.FileName.Length - 4, 4);
 
                 var sr = new System.IO.StreamWriter(dialog.FileName, false, System.Text.Encoding.Unicode);
-                foreach (AxisNode an in real)
+                try
                 {
-                    sr.WriteLine(an.ToString());
-                    sr.WriteLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
-                        "No.", Properties.Resources.Name, Properties.Resources.Value,
-            Properties.Resources.Unit, Properties.Resources.Note));
-
-                    foreach (Parameter pd in an.Parameters)
+                    foreach (AxisNode an in real.OfType<AxisNode>())
                     {
-                        ParameterAttribute xpd = pd.Attribute as ParameterAttribute;
-                        if ((int)xpd.ViewLevel >= (int)Properties.Settings.Default.ViewLevel)
+                        sr.WriteLine(an.ToString());
+                        sr.WriteLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
+                            "No.", Properties.Resources.Name, Properties.Resources.Value,
+                Properties.Resources.Unit, Properties.Resources.Note));
+
+                        foreach (Parameter pd in an.Parameters)
                         {
-                            sr.WriteLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
-                                xpd.ID, xpd.LocalizationName,
-                                xpd.ViewType == ParameterViewType.Selecter ? string.Format("{0}:{1}", pd.Value, pd.ValueSelect) : pd.Value.ToString(),
-                                pd.Attribute.Unit == null ? "-" : pd.Attribute.Unit,
-                                pd.Attribute.LocalizationHelp
-                                ));
+                            ParameterAttribute xpd = pd.Attribute as ParameterAttribute;
+                            if ((int)xpd.ViewLevel >= (int)Properties.Settings.Default.ViewLevel)
+                            {
+                                sr.WriteLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
+                                    xpd.ID, xpd.LocalizationName,
+                                    xpd.ViewType == ParameterViewType.Selecter ? string.Format("{0}:{1}", pd.Value, pd.ValueSelect) : pd.Value.ToString(),
+                                    pd.Attribute.Unit == null ? "-" : pd.Attribute.Unit,
+                                    pd.Attribute.LocalizationHelp
+                                    ));
+                            }
                         }
+                        sr.WriteLine();
                     }
-                    sr.WriteLine();
                 }
-                sr.Close();
+                finally
+                {
+                    sr.Close();
+                }
 
             }
         }
@@ -192,7 +201,7 @@ namespace StepGo
                 fs.Close();
             }
 
-            UpdateRecentFile(path);
+            if (pf != null) UpdateRecentFile(path);
             return pf;
         }
 
@@ -200,8 +209,14 @@ namespace StepGo
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ParameterFile));
             FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Create);
-            serializer.Serialize(fs, pf);
-            fs.Close();
+            try
+            {
+                serializer.Serialize(fs, pf);
+            }
+            finally
+            {
+                fs.Close();
+            }
             UpdateRecentFile(path);
         }
 

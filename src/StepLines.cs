@@ -24,6 +24,18 @@ namespace StepGo
                     }
                 }
             }
+            // Removed or replaced nodes stop forwarding their updates.
+            if (e.OldItems != null)
+            {
+                foreach (object o in e.OldItems)
+                {
+                    AxisNode an = o as AxisNode;
+                    if (an != null)
+                    {
+                        an.ParameterUpdate -= s_ParameterUpdate;
+                    }
+                }
+            }
         }
 
         public event System.Action<AxisNodeEventArgs> ParameterUpdate;

@@ -45,6 +45,12 @@ namespace StepGo.Tests
             Assert.Equal(9, seen[0].Real);
         }
 
+        [Fact]
+        public void UnknownIdStandInReadsWithoutAnAttribute()
+        {
+            Assert.Equal("0  0", new NullDriverData().ToString());
+        }
+
         private static string Text(MonitorViewType type, string format, double unitCalc, int value)
         {
             var m = new Monitor(new MonitorAttribute(1) { ViewType = type, TextFormat = format, UnitCalc = unitCalc });
