@@ -62,7 +62,30 @@ namespace StepGo.View
             {
 
             }
-            
+            this.Loaded += new RoutedEventHandler(GraphEdit_Loaded);
+            this.Unloaded += new RoutedEventHandler(GraphEdit_Unloaded);
+        }
+
+        // Unloaded releases the interval handler; a view loaded again takes it back, once.
+        void GraphEdit_Loaded(object sender, RoutedEventArgs e)
+        {
+            var mw = Application.Current.MainWindow as MainWindow;
+            if (mw == null)
+            {
+                return;
+            }
+            mw.MonitorManager.IntervalEventExit -= MonitorManager_IntervalEventExit;
+            mw.MonitorManager.IntervalEventExit += MonitorManager_IntervalEventExit;
+        }
+
+        void GraphEdit_Unloaded(object sender, RoutedEventArgs e)
+        {
+            var mw = Application.Current.MainWindow as MainWindow;
+            if (mw == null)
+            {
+                return;
+            }
+            mw.MonitorManager.IntervalEventExit -= MonitorManager_IntervalEventExit;
         }
 
         //// アナログモニタ取得まで呼ばれないと拡大縮小の数値が合わない

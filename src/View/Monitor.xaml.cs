@@ -44,6 +44,7 @@ namespace StepGo.View
 			}
 
             this.Loaded += new RoutedEventHandler(Monitor_Loaded);
+            this.Unloaded += new RoutedEventHandler(Monitor_Unloaded);
         }
 
         void Monitor_Loaded(object sender, RoutedEventArgs e)
@@ -54,9 +55,26 @@ namespace StepGo.View
                 return;
             }
 
+            // Unloaded releases the handlers; a view loaded again takes them back, once.
+            mw.MonitorManager.IntervalEvent -= MonitorManager_IntervalEvent;
+            mw.MonitorManager.IntervalEvent += MonitorManager_IntervalEvent;
+            mw.MonitorManager.ChangeEnable -= MonitorManager_ChangeEnable;
+            mw.MonitorManager.ChangeEnable += MonitorManager_ChangeEnable;
+
             // Applies the current enabled state on load, so the strip is right before the first
             // change event.
             MonitorManager_ChangeEnable(mw.MonitorManager.Enable);
+        }
+
+        void Monitor_Unloaded(object sender, RoutedEventArgs e)
+        {
+            var mw = Application.Current.MainWindow as MainWindow;
+            if (mw == null)
+            {
+                return;
+            }
+            mw.MonitorManager.IntervalEvent -= MonitorManager_IntervalEvent;
+            mw.MonitorManager.ChangeEnable -= MonitorManager_ChangeEnable;
         }
 
         void MonitorManager_ChangeEnable(bool obj)
