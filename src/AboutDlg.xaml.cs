@@ -15,7 +15,7 @@ namespace StepGo {
 		public static readonly DependencyProperty FileVersionInfoProperty =
 		 DependencyProperty.Register("FileVersionInfo", typeof(FileVersionInfo), typeof(AboutDlg), new UIPropertyMetadata(null));
 		public static readonly ICommand UpdateCommand = new RoutedCommand();
-		const string baseUrl = "http://updates.example/appupdate/stepgo/app/";
+		const string baseUrl = "https://updates.example/appupdate/stepgo/app/";
 
 		private BackgroundWorker backgroundWorker;
 		private string version;
@@ -34,7 +34,7 @@ namespace StepGo {
 				if (z.n3 != w.n3) {
 					return z.n3 > w.n3;
 				}
-				return true;
+				return false;
 			}
 			public static bool operator<(ver z,ver w){
 				if (z.n0 != w.n0) {
@@ -49,7 +49,7 @@ namespace StepGo {
 				if (z.n3 != w.n3) {
 					return z.n3 < w.n3;
 				}
-				return true;
+				return false;
 			}
 			public ver(){
 				
