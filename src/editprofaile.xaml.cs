@@ -326,6 +326,8 @@ namespace StepGo
             {
                 gl.Parameter.Add(s);
             }
+            // Each line ends with a newline, so the empty piece after the last one is no parameter.
+            if (gl.Parameter.Count != 0 && gl.Parameter[gl.Parameter.Count - 1] == "") gl.Parameter.RemoveAt(gl.Parameter.Count - 1);
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
@@ -389,7 +391,7 @@ namespace StepGo
 
             System.Threading.Thread.CurrentThread.CurrentCulture = curr_ci;
 
-            StreamWriter sw = new StreamWriter(dlg.FileName, false, Encoding.Unicode);
+            StreamWriter sw = new StreamWriter(dlg.FileName, false, Encoding.UTF8);
 
 
             sw.WriteLine("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">");
@@ -440,6 +442,7 @@ namespace StepGo
             sw.WriteLine("</style>");
 
             sw.WriteLine("</head>");
+            sw.WriteLine("<body>");
 
             DrawParameterTable(locs, sw);
             sw.WriteLine(string.Format("    <h1>{0}</h1>", StepGo.Properties.Resources.Monitor));
@@ -460,8 +463,8 @@ namespace StepGo
                 sw.WriteLine("        </tr>");
             }
             MoniterTableFuder(sw);
-            sw.WriteLine("</head>");
-            sw.WriteLine("<body>");
+            sw.WriteLine("</body>");
+            sw.WriteLine("</html>");
             sw.Close();
 
         }
