@@ -93,6 +93,7 @@ namespace StepGo
             }
             else
             {
+                image1.Visibility = System.Windows.Visibility.Visible;
                 w += image1.Margin.Left + image1.Margin.Right + image1.Width;
             }
 
@@ -108,7 +109,7 @@ namespace StepGo
             }
 
             System.Windows.Size size = TxtValueSize(Note, textblock2);
-            double linesize = w - textblock2.Margin.Left - textblock2.Margin.Right;
+            double linesize = Math.Max(200, w) - textblock2.Margin.Left - textblock2.Margin.Right;
             double height = ((int)(size.Width / linesize) + 1) * size.Height;
             h += height;
 

@@ -33,11 +33,15 @@ namespace StepGo
 
         private void Refresh(string path2)
         {
-            WebClient wc = new WebClient();
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
-            doc.LoadHtml(wc.DownloadString(basePath + path2));
+            using (WebClient wc = new WebClient())
+            {
+                doc.LoadHtml(wc.DownloadString(basePath + path2));
+            }
             HtmlAgilityPack.HtmlNodeCollection aTags = doc.DocumentNode.SelectNodes("//a");
             PathList.Clear();
+            // A page without links lists nothing.
+            if (aTags == null) return;
             foreach (HtmlAgilityPack.HtmlNode n in aTags)
             {
                 if (n.InnerText.Trim() == "Parent Directory") continue;

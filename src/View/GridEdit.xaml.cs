@@ -67,7 +67,7 @@ namespace StepGo.View
 
         internal void Update()
         {
-            dataGrid.GetBindingExpression(DataGrid.ItemsSourceProperty).UpdateSource();
+            dataGrid.GetBindingExpression(DataGrid.ItemsSourceProperty).UpdateTarget();
         }
 
         private void Label_MouseUp(object sender, MouseButtonEventArgs e)
