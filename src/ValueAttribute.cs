@@ -1,100 +1,113 @@
 using System;
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace StepGo
 {
-    public class GraphLayerData : ValueAttribute
-    {
-        public GraphLayerData(uint i)
-        {
-            ID = i;
-            Init();
-        }
+	/// <summary>
+	/// Value Property
+	/// </summary>
+	public class ValueAttribute{
+		public ValueAttribute(){
+			ViewLevel = ViewLevel.User;
+			SignedType = SignedType.Unsigned;
+		}
+		public uint ID {get;set;}
+		public string Name{get;set;}
+		public ViewLevel ViewLevel{ get; set;}
+		public SignedType SignedType { get; set;}
+		public int Size {get;set;}
+		public string Unit {get;set;}
+		public string Help {get;set;}
 
-        public GraphLayerData()
-        {
-            Init();
-        }
+		/// <summary>
+		/// Localizations the name.
+		/// </summary>
+		/// <value>The name of the localization.</value>
+		[XmlIgnore]
+		public string LocalizationName { get; set;}
 
-        protected void Init()
-        {
-            Parameter = new ObservableCollection<string>();
-        }
+		/// <summary>
+		/// Localizations the help.
+		/// </summary>
+		[XmlIgnore]
+		public string LocalizationHelp { get; set;}
 
-        public GraphType GraphType { get; set; }
+		/// <summary>
+		/// Gets the code.
+		/// </summary>
+		/// <value>The code.</value>
+		[XmlIgnore]
+		virtual internal string Code{
+			get{ return "";}
+		}
 
-        public ObservableCollection<string> Parameter { get; set; }
 
-        internal override string Code
-        {
-            get
-            {
-                return "gl";
-            }
-        }
-    }
+		/// <summary>
+		/// Gets the I d path.
+		/// </summary>
+		/// <value>The I d path.</value>
+		[XmlIgnore]
+		public string IDPath {
+			get {
+				string path = "";
+				if (Parent != null) {
+					path = Parent.IDPath;
+				}
+				path += ID.ToString ();
+				return path;
+			}
+		}
+		/// <summary>
+		/// Gets or sets the parent.
+		/// </summary>
+		/// <value>The parent.</value>
+		[XmlIgnore]
+		public ValueAttribute Parent {get;set;}
 
-    public class ValueAttributeLocalization
-    {
-        public ValueAttributeLocalization()
-        {
-        }
+		/// <summary>
+		/// Gets the localization name list.
+		/// </summary>
+		/// <returns>The localization name list.</returns>
+		virtual public List<ValueAttributeLocalization> GetLocalizationNameList(){
+			List<ValueAttributeLocalization> lst = new List<ValueAttributeLocalization> ();
 
-        public ValueAttributeLocalization(string line)
-        {
-            try
-            {
-                var ss = line.Split('\t');
-                if (ss.Length == 1)
-                {
-                    ss = line.Split(',');
-                }
+			ValueAttributeLocalization loc = new ValueAttributeLocalization ();
+			loc.Code = Code;
+			loc.IDPath = IDPath;
+			loc.Name = Name;
+			lst.Add (loc);
+			return lst;
+		}
 
-                Code = CleanBlock(ss[0]);
-                IDPath = CleanBlock(ss[1]);
-                Name = CleanBlock(ss[2]);
-                LocalizaName = CleanBlock(ss[3]);
-                string h = ss[4];
-                h = h.Replace("\\r", Environment.NewLine);
-                LocalizaHelp = CleanBlock(h);
-            }
-            catch
-            {
-            }
-        }
+		/// <summary>
+		/// Fits the localization name list.
+		/// </summary>
+		/// <param name="lst">List.</param>
+		virtual public void FitLocalizationNameList(List<ValueAttributeLocalization> lst){
+			IEnumerable<ValueAttributeLocalization> cho = lst.Where (l => l.Code == Code && l.IDPath == IDPath);
 
-        public string CleanBlock(string a)
-        {
-            if (string.IsNullOrEmpty(a))
-            {
-                return a;
-            }
-            else
-            {
-                if (a.Substring(0, 1) == "'")
-                {
-                    return a.Substring(1);
-                }
-                return a;
-            }
-        }
+			LocalizationName = Name;
+			LocalizationHelp = Help;
 
-        public static string MakeSaveLine(ValueAttributeLocalization v)
-        {
-            return string.Format("{0}\t{1}\t{2}\t\t", v.Code, v.IDPath, v.Name);
-        }
+			foreach (ValueAttributeLocalization loc in cho) {
+				if (!string.IsNullOrEmpty (loc.LocalizaName)) {
+					LocalizationName = loc.LocalizaName;
+				}
+				if (!string.IsNullOrEmpty (loc.LocalizaHelp)) {
+					LocalizationHelp = loc.LocalizaHelp;
+				}
+			}
+		}
 
-        public string Code { get; set; }
-        public string IDPath { get; set; }
-
-        public string Name { get; set; }
-        public string LocalizaName { get; set; }
-        public string LocalizaHelp { get; set; }
-
-        public override string ToString()
-        {
-            return Code + "," + IDPath + "," + Name + "," + LocalizaName;
-        }
-    }
+		/// <summary>
+		/// Returns a <see cref="System.String"/> that represents the current <see cref="StepGo.ValueAttribute"/>.
+		/// </summary>
+		/// <returns>A <see cref="System.String"/> that represents the current <see cref="StepGo.ValueAttribute"/>.</returns>
+		public override string ToString ()
+		{
+			return Name +" : " + LocalizationName;
+		}
+	}
 }
