@@ -2,7 +2,7 @@
  * Represents one drive axis as a tree node and carries both its stored device profile and its live
  * values. Load turns the product ID into a profile path under the common application data folder,
  * falling back to the highest-versioned file with a similar name. It deserializes that file with
- * XmlSerializer and then runs Bilud, which applies the culture's CSV translations, adds child
+ * XmlSerializer and then runs Build, which applies the culture's CSV translations, adds child
  * nodes and creates one live Parameter or Monitor per definition. Parameter changes reach
  * listeners through ParameterUpdate, and GetData looks values up by ID. Save writes back only the
  * definitions, because Address and the live lists are XmlIgnore.
@@ -43,7 +43,7 @@ namespace StepGo
 
         /// <summary>
         /// Every collection starts empty rather than null. A node made by a constructor alone, or
-        /// by a failed deserialization, can therefore still be iterated in Bilud and by the views.
+        /// by a failed deserialization, can therefore still be iterated in Build and by the views.
         /// </summary>
         private void Init()
         {
@@ -199,7 +199,7 @@ namespace StepGo
                 }
                 // DeviceType, Model, Company and Version take segments 0 to 3 of the
                 // backslash-separated ID. An ID with fewer segments makes the later getters throw
-                // IndexOutOfRangeException, and Bilud's header reads both Model and Version.
+                // IndexOutOfRangeException, and Build's header reads both Model and Version.
                 return this.OriginalProductID.Split('\\')[0];
             }
         }
@@ -462,7 +462,7 @@ namespace StepGo
             string path = AxisNode.DecisionProfilePath(id) + AxisNode.FileExt;
             // When the exact profile is missing, the closest similar name wins, ordered so the
             // highest hex version suffix comes first. If nothing matches, the result is a bare
-            // node from the constructor with no child nodes or live values, because Bilud is not
+            // node from the constructor with no child nodes or live values, because Build is not
             // run.
             if (!File.Exists(path))
             {
@@ -494,7 +494,7 @@ namespace StepGo
             catch
             {
                 // A file that fails to deserialize is replaced by an empty node, which still goes
-                // through Bilud below.
+                // through Build below.
                 axisNode = new AxisNode();
             }
             finally
@@ -505,7 +505,7 @@ namespace StepGo
             // from a similar file saves back under the requested ID's path.
             axisNode.Address = addre;
             axisNode.OriginalProductID = id;
-            axisNode.Bilud();
+            axisNode.Build();
             return axisNode;
         }
 
@@ -606,7 +606,7 @@ namespace StepGo
         /// IsCreateViewLevel. Only after that are the live Parameter and Monitor objects created
         /// from the definitions.
         /// </summary>
-        private void Bilud()
+        private void Build()
         {
             //パラメータデータがある場合はパラメータコントロール追加
             //モニターデータがある場合はモニターコントロール追加

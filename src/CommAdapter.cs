@@ -99,8 +99,8 @@ namespace StepGo
 		SerialPort serialPort;
 		Thread serialThread;
 
-		public ConcurrentQueue<SerialProcWork> Wocks{get;set;}
-		bool SerialProcExit = true;
+		public ConcurrentQueue<SerialProcWork> Works{get;set;}
+		bool serialProcRunning = true;
 
 		int noNotification = 0;
 		int streamComm = 0;
@@ -112,7 +112,7 @@ namespace StepGo
 		/// </summary>
 		public CommAdapter ()
 		{
-			Wocks = new ConcurrentQueue<SerialProcWork>();
+			Works = new ConcurrentQueue<SerialProcWork>();
 			serialThread = new Thread(SerialProc);
 			Application.Current.Exit += Current_Exit;
 			serialThread.Start ();
@@ -120,15 +120,15 @@ namespace StepGo
 
 		void Current_Exit (object sender, System.Windows.ExitEventArgs e)
 		{
-			SerialProcExit = false;
+			serialProcRunning = false;
 			Thread.Sleep (100);
 			serialThread.Abort ();
 		}
 
 		void SerialProc(){
 			SerialProcWork work;
-			while(SerialProcExit){
-				if (!Wocks.TryDequeue (out work)) {
+			while(serialProcRunning){
+				if (!Works.TryDequeue (out work)) {
 					Thread.Sleep (50);
 				} else {
 					work.Start (this);

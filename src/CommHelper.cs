@@ -188,10 +188,10 @@ namespace StepGo
             {
                 if (p.IsRange != Parameter.ValueRange.Normal)
                 {
-                    ParameterAttribute abc = p.ParameterAttribute;
+                    ParameterAttribute pa = p.ParameterAttribute;
                     string range = p.IsRange == Parameter.ValueRange.LowerLimit ? StepGo.Properties.Resources.Lower : StepGo.Properties.Resources.Upper;
 
-                    throw new Exception(string.Format(StepGo.Properties.Resources.SettingLimitedMessage, abc.LocalizationName, range, an.AddressName));
+                    throw new Exception(string.Format(StepGo.Properties.Resources.SettingLimitedMessage, pa.LocalizationName, range, an.AddressName));
                 }
                 bc.MakeCommands(an, p, BindCommunicationMakeType.Write);
             }

@@ -114,7 +114,7 @@ namespace StepGo
 
         private void Scan_Click(object sender, RoutedEventArgs e)
         {
-            comm.Wocks.Enqueue(new SerialProcWork(CommHelper.DecisionModels, Work_ProgressChanged, Work_Completed));
+            comm.Works.Enqueue(new SerialProcWork(CommHelper.DecisionModels, Work_ProgressChanged, Work_Completed));
         }
 
         private void Open_Click(object sender, RoutedEventArgs e)
@@ -241,7 +241,7 @@ namespace StepGo
             {
                 return;
             }
-            comm.Wocks.Enqueue(new SerialProcWork(c => job(c, an), Work_ProgressChanged, Work_Completed));
+            comm.Works.Enqueue(new SerialProcWork(c => job(c, an), Work_ProgressChanged, Work_Completed));
         }
 
         private void Read_Click(object sender, RoutedEventArgs e)

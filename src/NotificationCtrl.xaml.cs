@@ -121,10 +121,10 @@ namespace StepGo
                 timer.Stop();
             }
 
-            O_CAnimation(w, h);
+            OpenCloseAnimation(w, h);
         }
 
-        void O_CAnimation(double w, double h)
+        void OpenCloseAnimation(double w, double h)
         {
             Storyboard storyboard = new Storyboard();
             storyboard.Completed += s_Completed;
@@ -173,7 +173,7 @@ namespace StepGo
                 mouseDownAction();
             }
 
-            O_CAnimation(0, 0);
+            OpenCloseAnimation(0, 0);
         }
 
         private ImageSource ConvertIcon2ImageSource(System.Drawing.Icon i)

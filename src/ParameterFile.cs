@@ -152,12 +152,12 @@ namespace StepGo
 
                         foreach (Parameter pd in an.Parameters)
                         {
-                            ParameterAttribute xpd = pd.Attribute as ParameterAttribute;
-                            if ((int)xpd.ViewLevel >= (int)Properties.Settings.Default.ViewLevel)
+                            ParameterAttribute pa = pd.Attribute as ParameterAttribute;
+                            if ((int)pa.ViewLevel >= (int)Properties.Settings.Default.ViewLevel)
                             {
                                 sr.WriteLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
-                                    xpd.ID, xpd.LocalizationName,
-                                    xpd.ViewType == ParameterViewType.Selecter ? string.Format("{0}:{1}", pd.Value, pd.ValueSelect) : pd.Value.ToString(),
+                                    pa.ID, pa.LocalizationName,
+                                    pa.ViewType == ParameterViewType.Selecter ? string.Format("{0}:{1}", pd.Value, pd.ValueSelect) : pd.Value.ToString(),
                                     pd.Attribute.Unit == null ? "-" : pd.Attribute.Unit,
                                     pd.Attribute.LocalizationHelp
                                     ));

@@ -16,9 +16,9 @@ namespace StepGo
 
         #region OpenBasePath
 
-        public WebFileList(string path1)
+        public WebFileList(string url)
         {
-            basePath = new StringBuilder(path1);
+            basePath = new StringBuilder(url);
             PathList = new List<StringBuilder>();
             Refresh("");
         }
@@ -31,12 +31,12 @@ namespace StepGo
 
         #endregion OpenBasePath
 
-        private void Refresh(string path2)
+        private void Refresh(string path)
         {
             HtmlAgilityPack.HtmlDocument doc = new HtmlAgilityPack.HtmlDocument();
             using (WebClient wc = new WebClient())
             {
-                doc.LoadHtml(wc.DownloadString(basePath + path2));
+                doc.LoadHtml(wc.DownloadString(basePath + path));
             }
             HtmlAgilityPack.HtmlNodeCollection aTags = doc.DocumentNode.SelectNodes("//a");
             PathList.Clear();

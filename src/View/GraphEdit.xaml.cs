@@ -108,7 +108,7 @@ namespace StepGo.View
                 // second read is pushed.
                 if (AxisNode.LastUpdateMonitors != dt)
                 {
-                    CommAdapter.Current.Wocks.Enqueue(new SerialProcWork((c) =>
+                    CommAdapter.Current.Works.Enqueue(new SerialProcWork((c) =>
                     {
                         CommHelper.ReadMoniter(c, AxisNode, dt);
                     }));

@@ -115,7 +115,7 @@ namespace StepGo.View
                     {
                         isMonitoring = true;
 
-                        CommAdapter.Current.Wocks.Enqueue(new SerialProcWork((c) =>
+                        CommAdapter.Current.Works.Enqueue(new SerialProcWork((c) =>
                         {
                             CommHelper.ReadMoniter(c, AxisNode, dt);
                         }, (a) =>
