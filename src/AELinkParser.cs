@@ -12,7 +12,7 @@ namespace StepGo
                 switch (size)
                 {
                     case 1:
-                        return (byte)cmd[offset + 0];
+                        return cmd[offset + 0];
                     case 2:
                         return cmd[offset + 0] + (cmd[offset + 1] << 8);
                     case 4:

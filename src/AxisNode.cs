@@ -128,7 +128,6 @@ namespace StepGo
             filename = filename.Replace("|", "");
             filename = filename.Replace(".", "");
             string path = ProfilePathBase + filename;
-            char last = path[path.Length - 1];
             // An ID ending in a backslash would leave a trailing separator; removing it keeps the
             // last segment usable as a file name.
             if (path[path.Length - 1] == '\\')
@@ -433,7 +432,6 @@ namespace StepGo
             // twice to get "v102". The wildcards are applied to that name before the culture and
             // ".csv" suffix is added back. There is no catch here, so a missing folder or a name
             // that is too short throws to the caller.
-            string filename2 = Path.GetExtension(filename);
             filename = Path.GetFileNameWithoutExtension(filename);
 
             string[] files = null;
@@ -686,8 +684,7 @@ namespace StepGo
             {
                 if (item.ID == p)
                 {
-                    int valueraw = item.Value;
-                    return valueraw.ToString();
+                    return item.Value.ToString();
                 }
             }
             throw new Exception();

@@ -134,8 +134,7 @@ namespace StepGo
             }
             set
             {
-                int oldValue = ValueVerification(value);
-                int newValue = oldValue;
+                int newValue = ValueVerification(value);
                 MonitorAttribute ma = Attribute as MonitorAttribute;
                 if (ma != null && ma.ViewType == MonitorViewType.Bit)
                 {

@@ -486,7 +486,6 @@ namespace StepGo
                 sw.WriteLine(string.Format("        <td rowspan=\"2\">{0}</td>", pa.Unit));
                 sw.WriteLine("<td rowspan=\"2\">");
                 sw.WriteLine(string.Format("{0}", loHelp));
-                var a = pa.ViewType;
                 MakeSelectionTable(sw, pa, lst);
                 sw.WriteLine("</td>");
                 sw.WriteLine("        </tr>");

@@ -36,8 +36,7 @@ namespace StepGo
         {
             get
             {
-                MonitorAttribute x = MonitorAttribute;
-                if (Properties.Settings.Default.ViewLevel <= x.ViewLevel) return System.Windows.Visibility.Visible;
+                if (Properties.Settings.Default.ViewLevel <= MonitorAttribute.ViewLevel) return System.Windows.Visibility.Visible;
                 return System.Windows.Visibility.Collapsed;
             }
         }

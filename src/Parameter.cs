@@ -46,8 +46,6 @@ namespace StepGo
             }
             else
             {
-                int max = pa.Max;
-                int min = pa.Min;
                 return value;
             }
         }

@@ -138,8 +138,6 @@ namespace StepGo
             dialog.Filter = Properties.Resources.FileExtCsv;
             if (dialog.ShowDialog() == true)
             {
-                string ext = dialog.FileName.Substring(dialog.FileName.Length - 4, 4);
-
                 var sr = new System.IO.StreamWriter(dialog.FileName, false, System.Text.Encoding.Unicode);
                 try
                 {
@@ -153,7 +151,7 @@ namespace StepGo
                         foreach (Parameter pd in an.Parameters)
                         {
                             ParameterAttribute pa = pd.Attribute as ParameterAttribute;
-                            if ((int)pa.ViewLevel >= (int)Properties.Settings.Default.ViewLevel)
+                            if (pa.ViewLevel >= Properties.Settings.Default.ViewLevel)
                             {
                                 sr.WriteLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
                                     pa.ID, pa.LocalizationName,
@@ -297,7 +295,7 @@ namespace StepGo
         {
             get
             {
-                var recents = new string[]{
+                return new string[]{
                 Properties.Settings.Default.RecentFile0,
                 Properties.Settings.Default.RecentFile1,
                 Properties.Settings.Default.RecentFile2,
@@ -308,8 +306,6 @@ namespace StepGo
                 Properties.Settings.Default.RecentFile7,
                 Properties.Settings.Default.RecentFile8,
                 Properties.Settings.Default.RecentFile9};
-
-                return recents;
             }
         }
     }

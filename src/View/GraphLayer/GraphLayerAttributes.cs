@@ -45,8 +45,7 @@ namespace StepGo.View.GraphLayer {
 			return x;
 		}
 		public double calcLineY(int val, int max) {   // [0-max]
-			double y = this.LineHeight * val / (double)max;
-			return y;
+			return this.LineHeight * val / max;
 		}
 
 		public double recalcLineX(double val) {

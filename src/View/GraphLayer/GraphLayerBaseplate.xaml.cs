@@ -203,7 +203,7 @@ namespace StepGo.View.GraphLayer
 
         public double TxtValueCenterX
         {
-            get { Size size = TxtValueSize; return 0; }
+            get { return 0; }
         }
 
         public double TxtValueCenterY

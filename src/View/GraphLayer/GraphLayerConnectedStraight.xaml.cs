@@ -158,13 +158,12 @@ namespace StepGo.View.GraphLayer
         // パラメータリスト取得
         public System.Collections.ObjectModel.ObservableCollection<Parameter> GetParameterList()
         {
-            System.Collections.ObjectModel.ObservableCollection<Parameter> pl = new System.Collections.ObjectModel.ObservableCollection<Parameter>(){
+            return new System.Collections.ObjectModel.ObservableCollection<Parameter>(){
                 (Parameter)AxisNode.GetData(GraphLayerData.Parameter[2]),
                 (Parameter)AxisNode.GetData(GraphLayerData.Parameter[3]),
                 (Parameter)AxisNode.GetData(GraphLayerData.Parameter[4]),
                 (Parameter)AxisNode.GetData(GraphLayerData.Parameter[5]),
             };
-            return pl;
         }
 
         // 描画更新始め
@@ -191,11 +190,10 @@ namespace StepGo.View.GraphLayer
             get
             {
                 uint color = System.Convert.ToUInt32(GraphLayerData.Parameter[1], 16);
-                SolidColorBrush sc = new SolidColorBrush(Color.FromRgb(
+                return new SolidColorBrush(Color.FromRgb(
                     (byte)((color >> 16) & 0xFF),
                     (byte)((color >> 8) & 0xFF),
                     (byte)((color >> 0) & 0xFF)));
-                return sc;
             }
         }
 
@@ -256,9 +254,7 @@ namespace StepGo.View.GraphLayer
             {
                 throw new System.Exception();
             }
-            string pt = GraphLayerData.Parameter[p];
-            DriverData data = AxisNode.GetData(pt);
-            return data;
+            return AxisNode.GetData(GraphLayerData.Parameter[p]);
         }
 
         // 個数0
