@@ -125,7 +125,7 @@ namespace StepGo
         private static void ChgDec(string blk, List<byte> list, int size)
         {
             Int32 val = Convert.ToInt32(blk);
-            if (size == 0x7fffffff)
+            if (size == int.MaxValue)
             {
                 /*
                  int32.Max                       too big

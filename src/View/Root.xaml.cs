@@ -1,6 +1,6 @@
 /*
- * Root view for an axis node. Its profile edit button is shown only at view level 0 and opens the
- * profile editor modally for the node in the DataContext.
+ * Root view for an axis node. Its profile edit button is shown only at the developer view level and
+ * opens the profile editor modally for the node in the DataContext.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -34,7 +34,7 @@ namespace StepGo.View
         {
             // Rechecked on load and whenever the view is shown or hidden, so a changed view level
             // shows the next time the view is shown. Hidden keeps the button's layout space.
-            if(Properties.Settings.Default.ViewLevel == 0)
+            if(Properties.Settings.Default.ViewLevel == ViewLevel.Developer)
             {
                 btnProfileEdit.Visibility = System.Windows.Visibility.Visible;
             }

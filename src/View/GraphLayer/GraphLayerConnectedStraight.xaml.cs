@@ -768,7 +768,7 @@ namespace StepGo.View.GraphLayer
                 }
                 else
                 {
-                    return 000;
+                    return 0;
                 }
             }
         }
